@@ -237,7 +237,7 @@ namespace JSONLoader.API
         /// with the exception text in the log instead of stopping the round. Checks may call
         /// RunTest inside themselves, and each nested call is counted on its own.
         /// </summary>
-        private static void RunTest(string name, System.Func<bool> test)
+        private static void RunTest(string name, Func<bool> test)
         {
             try
             {
@@ -252,7 +252,7 @@ namespace JSONLoader.API
                     JSONLoader3.JSONLoader3.FormatLogger("Error", "APITests", $"[FAILED] {name}");
                 }
             }
-            catch (System.Exception x)
+            catch (Exception x)
             {
                 failedTests++;
                 JSONLoader3.JSONLoader3.FormatLogger("Error", "APITests", $"[FAILED] {name}: {x}");
