@@ -48,12 +48,11 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
         internal static CardDefinition Read(string json)
         {
             var definition = DefinitionUtils.Parse(json)?.ToObject<CardDefinition>();
-            CardTemple temple;
 
             if (definition == null ||
                 string.IsNullOrEmpty(definition.name) ||
                 definition.baseHealth < 0 ||
-                definition.temple != null && !Enum.TryParse(definition.temple, true, out temple))
+                definition.temple != null && !Enum.TryParse(definition.temple, true, out CardTemple _))
             {
                 JSONLoader3.FormatLogger("Warning", "CardUtils", "Refused card: it needs a name, health of 0 or more and a known temple.");
                 return null;
